@@ -53,7 +53,7 @@ namespace NamazVaktiApp
                     }
                 }
 
-                var mainForm = _services.GetRequiredService<MainForm>();
+                var mainForm = _services.GetRequiredService<NamazVaktiApp.Views.PrayerTimesForm>();
                 mainForm.Show();
 
                 this.Hide();

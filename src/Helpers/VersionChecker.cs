@@ -27,7 +27,7 @@ public static class VersionChecker
     /// <summary>Ürün Store'daysa protokol ile açılan sayfa; yoksa tarayıcı URL'si.</summary>
     public const string StorePdpUri = "ms-windows-store://pdp/?productid=" + StoreProductId;
 
-    private const string VERSION_JSON_URL = "https://blog.fenneria.com/namazvakti-version.json";
+    private static readonly string VERSION_JSON_URL = Environment.GetEnvironmentVariable("NAMAZVAKTI_VERSION_URL") ?? "https://blog.fenneria.com/namazvakti-version.json";
     private const string BLOG_URL_TR = "https://blog.fenneria.com/namaz-vakitleri-uygulamasi/";
     private const string BLOG_URL_EN = "https://blog.fenneria.com/prayer-times-app/";
 

@@ -3,6 +3,8 @@ namespace NamazVaktiApp.Core.Models
 {
     public class ReciterRegistry
     {
+        private static readonly string CdnBase = System.Environment.GetEnvironmentVariable("NAMAZVAKTI_AUDIO_CDN_URL") ?? "https://cdn.islamic.network/quran/audio-surah/128/";
+
         /// <summary>
         /// A new list is built on every call, so a caller may reorder or change it without
         /// affecting other callers. Each Id is a short lowercase key kept separate from BaseUrl.
@@ -19,7 +21,7 @@ namespace NamazVaktiApp.Core.Models
                     NameAR = "مشاري العفاسي",
                     NameTR = "Mişari Raşid Alafasi",
                     NameEN = "Mishary Rashid Alafasy",
-                    BaseUrl = "https://cdn.islamic.network/quran/audio-surah/128/ar.alafasy/",
+                    BaseUrl = CdnBase + "ar.alafasy/",
                     Description = "Modern, melodik okuyuş"
                 },
                 new Reciter
@@ -28,7 +30,7 @@ namespace NamazVaktiApp.Core.Models
                     NameAR = "عبد الباسط عبد الصمد",
                     NameTR = "Abdulbasit Abdussamed",
                     NameEN = "Abdul Basit Abdul Samad",
-                    BaseUrl = "https://cdn.islamic.network/quran/audio-surah/128/ar.abdulbasitmurattal/",
+                    BaseUrl = CdnBase + "ar.abdulbasitmurattal/",
                     Description = "Klasik, derin okuyuş"
                 },
                 new Reciter
@@ -37,7 +39,7 @@ namespace NamazVaktiApp.Core.Models
                     NameAR = "محمود خليل الحصري",
                     NameTR = "Mahmud Halil el-Husari",
                     NameEN = "Mahmoud Khalil Al-Hussary",
-                    BaseUrl = "https://cdn.islamic.network/quran/audio-surah/128/ar.husary/",
+                    BaseUrl = CdnBase + "ar.husary/",
                     Description = "Tecvid üstatı, eğitim amaçlı"
                 },
                 new Reciter
@@ -46,7 +48,7 @@ namespace NamazVaktiApp.Core.Models
                     NameAR = "عبد الرحمن السديس",
                     NameTR = "Abdurrahman es-Sudeys",
                     NameEN = "Abdurrahman As-Sudais",
-                    BaseUrl = "https://cdn.islamic.network/quran/audio-surah/128/ar.abdurrahmaansudais/",
+                    BaseUrl = CdnBase + "ar.abdurrahmaansudais/",
                     Description = "Kabe imamı, güçlü ses"
                 },
                 new Reciter
@@ -55,7 +57,7 @@ namespace NamazVaktiApp.Core.Models
                     NameAR = "محمد صديق المنشاوي",
                     NameTR = "Muhammed Sıddık el-Minşavi",
                     NameEN = "Mohamed Siddiq El-Minshawi",
-                    BaseUrl = "https://cdn.islamic.network/quran/audio-surah/128/ar.minshawi/",
+                    BaseUrl = CdnBase + "ar.minshawi/",
                     Description = "Efsanevi okuyuş"
                 }
             };

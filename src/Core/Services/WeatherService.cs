@@ -13,7 +13,7 @@ namespace NamazVaktiApp.Core.Services
     {
         private readonly HttpClient _http;
         private const string API_KEY = "YOUR_OPENWEATHERMAP_API_KEY";
-        private const string BASE_URL = "https://api.openweathermap.org/data/2.5/weather";
+        private static readonly string BASE_URL = Environment.GetEnvironmentVariable("NAMAZVAKTI_WEATHER_URL") ?? "https://api.openweathermap.org/data/2.5/weather";
 
         /// <summary>
         /// This builds the "q" parameter. An empty or Turkey country gives "city,TR". Otherwise a

@@ -1,6 +1,4 @@
-using NamazVakti.Models;
 using NamazVakti.UI.Components;
-using NamazVakti.Utils;
 using NAudio.Wave;
 using NamazVaktiApp.Helpers;
 using NamazVaktiApp.Localization;
@@ -8,7 +6,6 @@ using NamazVaktiApp.UI.Controls;
 using System.Drawing;
 using System.Media;
 using System.Windows.Forms;
-using static NamazVakti.Utils.ConstantUtil;
 using static NamazVaktiApp.Localization.LocalizationExtensions;
 
 namespace NamazVaktiApp.UI.Forms

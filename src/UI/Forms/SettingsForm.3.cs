@@ -1,4 +1,3 @@
-using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -9,8 +8,6 @@ using Microsoft.Win32;
 using NamazVakti.UI.Components;
 using NamazVaktiApp.Data;
 using NamazVaktiApp.Helpers;
-using NamazVaktiApp.Models;
-using NamazVaktiApp.UI.SoundHelpers;
 using NamazVaktiApp.UI.UIComponents;
 using NamazVaktiApp.Views;
 using NamazVaktiApp.Localization;
@@ -897,11 +894,10 @@ public partial class SettingsForm : ModernForm
         };
         tab.Controls.Add(lblLastSync);
 
-        // Unlike the double-click radios, these handlers test neither Checked nor _loading, so
-        // they run on both check and uncheck. The discard means ChangeLanguage's task is not
-        // awaited and its exceptions are not observed here.
-        radioTurkish.CheckedChanged += (s, e) => { _ = ChangeLanguage("tr"); };
-        radioEnglish.CheckedChanged += (s, e) => { _ = ChangeLanguage("en-US"); };
+        // Both run on check and uncheck; the language handlers themselves act only for the
+        // radio being checked, and not while _loading.
+        radioTurkish.CheckedChanged += (s, e) => RadioTurkish_CheckedChanged(radioTurkish);
+        radioEnglish.CheckedChanged += (s, e) => RadioEnglish_CheckedChanged(radioEnglish);
 
         radioDashboard.CheckedChanged += (s, e) =>
         {

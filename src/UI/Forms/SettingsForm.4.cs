@@ -1,13 +1,8 @@
 using NamazVakti.UI.Components;
 using NamazVaktiApp.Core;
-using NamazVaktiApp.Configuration;
-using NamazVaktiApp.Core.Constants;
-using NamazVaktiApp.Core.Exceptions;
 using NamazVaktiApp.Core.Models;
 using NamazVaktiApp.Core.Services;
-using NamazVaktiApp.Core.Utilities;
 using NamazVaktiApp.Localization;
-using NamazVaktiApp.Services;
 using NamazVaktiApp.UI.Controls;
 using System;
 using System.Drawing;

@@ -410,7 +410,7 @@ namespace NamazVaktiApp.UI.Forms
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 // The rectangle is shrunk by 1 px so the right and bottom edges of the 1 px border
                 // stay inside the client area. The corner radius is 8.
-                using var path = GetRoundedRectangle(new Rectangle(0, 0, muteDetailsPanel.Width - 1, muteDetailsPanel.Height - 1), 8);
+                using var path = GetRoundedRectPath(new Rectangle(0, 0, muteDetailsPanel.Width - 1, muteDetailsPanel.Height - 1), 8);
                 using var pen = new Pen(Color.FromArgb(230, 232, 235), 1);
                 // Fill before drawing the border so the outline stays visible on top.
                 e.Graphics.FillPath(new SolidBrush(muteDetailsPanel.BackColor), path);
@@ -549,7 +549,7 @@ namespace NamazVaktiApp.UI.Forms
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 // Same rounded-panel drawing as the mute panel: the 1 px inset keeps the border
                 // inside, and the fill comes before the outline.
-                using var path = GetRoundedRectangle(new Rectangle(0, 0, soundDetailsPanel.Width - 1, soundDetailsPanel.Height - 1), 8);
+                using var path = GetRoundedRectPath(new Rectangle(0, 0, soundDetailsPanel.Width - 1, soundDetailsPanel.Height - 1), 8);
                 using var pen = new Pen(Color.FromArgb(230, 232, 235), 1);
                 e.Graphics.FillPath(new SolidBrush(soundDetailsPanel.BackColor), path);
                 e.Graphics.DrawPath(pen, path);
@@ -637,7 +637,7 @@ namespace NamazVaktiApp.UI.Forms
             btnTestSound.Paint += (s, e) =>
             {
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                using var path = GetRoundedRectangle(new Rectangle(0, 0, btnTestSound.Width - 1, btnTestSound.Height - 1), 6);
+                using var path = GetRoundedRectPath(new Rectangle(0, 0, btnTestSound.Width - 1, btnTestSound.Height - 1), 6);
                 e.Graphics.FillPath(new SolidBrush(btnTestSound.BackColor), path);
                 TextRenderer.DrawText(e.Graphics, btnTestSound.Text, btnTestSound.Font, new Rectangle(0, 0, btnTestSound.Width, btnTestSound.Height), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             };
@@ -749,12 +749,12 @@ namespace NamazVaktiApp.UI.Forms
                 // The two labels cover most of the 60 px panel, so the same handler is attached to
                 // the panel and to both labels. Otherwise clicks on the text would not select.
                 // reciterBtn is declared inside the loop, so each closure refers to its own panel.
-                EventHandler onReciterClick = (s, e) => SelectReciter(grpReciter, reciterBtn);
+                EventHandler onReciterClick = (s, e) => ReciterButton_Click(reciterBtn, grpReciter);
                 reciterBtn.Click += onReciterClick;
                 lblReciterName.Click += onReciterClick;
                 lblReciterNameAr.Click += onReciterClick;
-                reciterBtn.MouseEnter += (s, e) => HighlightReciterPanel(reciterBtn, true);
-                reciterBtn.MouseLeave += (s, e) => HighlightReciterPanel(reciterBtn, false);
+                reciterBtn.MouseEnter += (s, e) => ReciterButton_MouseEnter(reciterBtn);
+                reciterBtn.MouseLeave += (s, e) => ReciterButton_MouseLeave(reciterBtn);
                 
                 grpReciter.Controls.Add(reciterBtn);
                 reciterX += reciterW + reciterGap;

@@ -15,11 +15,6 @@ using NamazVaktiApp.Core.Models.New;
 using NamazVaktiApp.Core.Services;
 using NamazVaktiApp.Helpers;
 using NamazVaktiApp.Localization;
-using NamazVaktiApp.Logging;
-using NamazVaktiApp.Models;
-using NamazVaktiApp.Services;
-using NamazVaktiApp.Services.Cache;
-using NamazVaktiApp.UI.Components;
 using NamazVaktiApp.UI.Controls;
 using NamazVaktiApp.UI.UIComponents;
 
@@ -344,7 +339,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             generalTab.Update();
 
             // Apply final theme update
-            UpdateThemeColors();
+            RefreshThemeSensitiveControls();
         }
         finally
         {
@@ -377,7 +372,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
 
             generalTab.Invalidate(true);
             generalTab.Update();
-            UpdateThemeColors();
+            RefreshThemeSensitiveControls();
         }));
     }
 

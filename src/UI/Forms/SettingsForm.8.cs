@@ -110,7 +110,7 @@ namespace NamazVaktiApp.UI.Forms
                 colorBox.Invalidate();
             }
 
-            UpdateThemeColors();
+            RefreshThemeSensitiveControls();
             onAnySettingChanged?.Invoke();
         }
 
@@ -245,11 +245,11 @@ namespace NamazVaktiApp.UI.Forms
             
             if (swStartup.Checked)
             {
-                EnableStartup();
+                StartupHelper.AddRemoveStartup();
             }
             else
             {
-                DisableStartup();
+                StartupHelper.RemoveStartup();
             }
             // Raised after the startup entry is enabled or disabled, and not while loading.
             onAnySettingChanged?.Invoke();
@@ -397,7 +397,7 @@ namespace NamazVaktiApp.UI.Forms
                 // playback then fails.
                 Settings.Default.NotificationVolume = volumeSlider.Value;
                 Settings.Default.Save();
-                NotificationSoundPlayer.PlaySync();
+                NamazVaktiApp.Core.AudioManager.PlayTestSound();
             }
             catch (Exception ex)
             {

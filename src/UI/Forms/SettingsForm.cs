@@ -9,7 +9,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Microsoft.Extensions.Logging;
 using NamazVakti.UI.Components;
 using NamazVaktiApp;
 using NamazVaktiApp.Core.Services;
@@ -99,7 +98,7 @@ namespace NamazVaktiApp.UI.Forms
                 // Diğer ayarları değiştirirken isteğe bağlı tema sıfırlanmasına karşı koruma
                 if (_newService != null && Settings.Default.ThemeColor == _lastAppliedThemeColor.ToArgb())
                 {
-                    this.ApplyThemeToChildren();
+                    this.RefreshThemeSensitiveControls();
                 }
             };
             this._newService = newService;
@@ -322,7 +321,7 @@ namespace NamazVaktiApp.UI.Forms
             lblNow.Paint += (s, e) =>
             {
                 Rectangle rect = new Rectangle(0, 0, lblNow.Width, lblNow.Height);
-                using (GraphicsPath path = GetDashboardRoundedRectPath(rect, 3))
+                using (GraphicsPath path = GetRoundedRectPath(rect, 3))
                 {
                     e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
                     using (SolidBrush brush = new SolidBrush(themeColor))
