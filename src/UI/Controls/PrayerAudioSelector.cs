@@ -110,7 +110,7 @@ namespace NamazVaktiApp.UI.Controls
                     TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
 
                 var group = Rectangle.FromLTRB(first.Left, first.Top, last.Right, last.Bottom);
-                using (var path = RoundedRect(group, 6))
+                using (var path = RoundedShape.RoundedRect(group, 6))
                 using (var back = new SolidBrush(Color.FromArgb(240, 241, 243)))
                 using (var border = new Pen(Color.FromArgb(222, 224, 228)))
                 {
@@ -126,7 +126,7 @@ namespace NamazVaktiApp.UI.Controls
                     if (selected)
                     {
                         var inner = Rectangle.Inflate(seg, -2, -2);
-                        using (var path = RoundedRect(inner, 5))
+                        using (var path = RoundedShape.RoundedRect(inner, 5))
                         using (var fill = new SolidBrush(themeColor))
                             g.FillPath(fill, path);
                     }
@@ -140,18 +140,6 @@ namespace NamazVaktiApp.UI.Controls
                         g.DrawLine(sep, 0, (row + 1) * RowHeight - 1, Width, (row + 1) * RowHeight - 1);
                 }
             }
-        }
-
-        private static GraphicsPath RoundedRect(Rectangle r, int radius)
-        {
-            int d = Math.Max(1, Math.Min(radius * 2, Math.Min(r.Width, r.Height)));
-            var path = new GraphicsPath();
-            path.AddArc(r.X, r.Y, d, d, 180, 90);
-            path.AddArc(r.Right - d, r.Y, d, d, 270, 90);
-            path.AddArc(r.Right - d, r.Bottom - d, d, d, 0, 90);
-            path.AddArc(r.X, r.Bottom - d, d, d, 90, 90);
-            path.CloseFigure();
-            return path;
         }
 
         protected override void OnMouseClick(MouseEventArgs e)

@@ -113,13 +113,13 @@ namespace NamazVaktiApp.UI.Controls
             int thumbX = ThumbCenterX;
             var track = new Rectangle(TrackLeft, cy - TrackThickness / 2, TrackWidth, TrackThickness);
 
-            using (var path = Rounded(track))
+            using (var path = RoundedShape.RoundedRect(track, track.Height / 2))
             using (var brush = new SolidBrush(rest))
                 g.FillPath(brush, path);
 
             if (thumbX > TrackLeft)
             {
-                using (var path = Rounded(new Rectangle(track.X, track.Y, thumbX - TrackLeft, track.Height)))
+                using (var path = RoundedShape.RoundedRect(new Rectangle(track.X, track.Y, thumbX - TrackLeft, track.Height), track.Height / 2))
                 using (var brush = new SolidBrush(fill))
                     g.FillPath(brush, path);
             }
@@ -137,16 +137,6 @@ namespace NamazVaktiApp.UI.Controls
                 TextRenderer.DrawText(g, text, Font, textRect, themeColor,
                     TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom | TextFormatFlags.NoPrefix);
             }
-        }
-
-        private static GraphicsPath Rounded(Rectangle r)
-        {
-            int d = Math.Max(1, Math.Min(r.Height, r.Width));
-            var path = new GraphicsPath();
-            path.AddArc(r.X, r.Y, d, d, 90, 180);
-            path.AddArc(r.Right - d, r.Y, d, d, 270, 180);
-            path.CloseFigure();
-            return path;
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -82,7 +82,7 @@ namespace NamazVaktiApp.UI.Controls
             }
 
             int w = Math.Max(2, Width - 1), h = Math.Max(2, Height - 1);
-            using (var path = RoundedTrack(new Rectangle(0, 0, w, h)))
+            using (var path = RoundedShape.RoundedRect(new Rectangle(0, 0, w, h), h / 2))
             using (var brush = new SolidBrush(track))
             {
                 e.Graphics.FillPath(brush, path);
@@ -95,17 +95,6 @@ namespace NamazVaktiApp.UI.Controls
             {
                 e.Graphics.FillEllipse(brush, knobX, knobY, knobSize, knobSize);
             }
-        }
-
-        private static GraphicsPath RoundedTrack(Rectangle r)
-        {
-            // Ends are half circles of the track's height.
-            int d = Math.Min(r.Height, r.Width);
-            var path = new GraphicsPath();
-            path.AddArc(r.X, r.Y, d, d, 90, 180);
-            path.AddArc(r.Right - d, r.Y, d, d, 270, 180);
-            path.CloseFigure();
-            return path;
         }
 
         private static Color Blend(Color c, Color towards, float amount)

@@ -22,17 +22,7 @@ namespace NamazVaktiApp.UI.Forms
                 target.Text = (prefix ?? "") + text;
         }
 
-        private static GraphicsPath GetRoundedRectPath(Rectangle rect, int radius)
-        {
-            var path = new GraphicsPath();
-            int d = Math.Max(1, Math.Min(radius * 2, Math.Min(rect.Width, rect.Height)));
-            path.AddArc(rect.X, rect.Y, d, d, 180, 90);
-            path.AddArc(rect.Right - d, rect.Y, d, d, 270, 90);
-            path.AddArc(rect.Right - d, rect.Bottom - d, d, d, 0, 90);
-            path.AddArc(rect.X, rect.Bottom - d, d, d, 90, 90);
-            path.CloseFigure();
-            return path;
-        }
+        private static GraphicsPath GetRoundedRectPath(Rectangle rect, int radius) => RoundedShape.RoundedRect(rect, radius);
 
         // ==== WINDOWS STARTUP ====
 
