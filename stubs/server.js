@@ -60,11 +60,10 @@ function pad2(n) {
 // prayer-times API
 // ---------------------------------------------------------------------------
 
-function todayIn(tz) {
-  const parts = new Intl.DateTimeFormat('en-CA', { timeZone: tz, year: 'numeric', month: '2-digit', day: '2-digit' })
-    .formatToParts(new Date());
-  const get = (t) => parseInt(parts.find((p) => p.type === t).value, 10);
-  return { y: get('year'), m: get('month'), d: get('day') };
+// "Today" is this machine's own date: the program, running here, looks up its days by it.
+function today() {
+  const now = new Date();
+  return { y: now.getFullYear(), m: now.getMonth() + 1, d: now.getDate() };
 }
 
 function vakitler(ilce) {
@@ -73,7 +72,7 @@ function vakitler(ilce) {
   const coords = new Coordinates(ilce.lat, ilce.lon);
   const fmt = new Intl.DateTimeFormat('en-GB', { timeZone: ilce.tz, hour: '2-digit', minute: '2-digit', hourCycle: 'h23' });
   const hm = (date) => fmt.format(date);
-  const t = todayIn(ilce.tz);
+  const t = today();
   const out = [];
   for (let i = 0; i < 30; i++) {
     const day = new Date(Date.UTC(t.y, t.m - 1, t.d + i));
