@@ -17,7 +17,7 @@ mkdir -p "$logs/home"
 export HOME="$logs/home"
 . stubs/stand-ins.sh
 
-timeout 1500 mono "$runner" tests/bin/Release/net48/NamazVaktiApp.Tests.dll -noshadow -parallel none "$@" | tee "$logs/out.txt"
+timeout 1500 mono "$runner" tests/bin/Release/net48/NamazVaktiApp.Tests.dll -noshadow -parallel none -verbose "$@" | tee "$logs/out.txt"
 status=${PIPESTATUS[0]}
 
 kill $stub $xvfb 2>/dev/null

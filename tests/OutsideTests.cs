@@ -168,34 +168,23 @@ namespace NamazVaktiApp.Tests
         [Fact]
         public async Task AShortOrFailedDownloadLeavesNothing()
         {
-            // The reciters' address is read once per app domain: a fresh one gets an address whose
-            // every URL asks for a body cut short (.../ar.alafasy/3.mp3?short=1&rest=ar.alafasy/3.mp3).
-            ReciterRegistry.GetAllReciters();
-            string cdn = Environment.GetEnvironmentVariable("NAMAZVAKTI_AUDIO_CDN_URL");
-            var domain = AppDomain.CreateDomain("short", null, AppDomain.CurrentDomain.SetupInformation);
+            // The reciters' common address is read once per process; pointed for this call at one
+            // whose every URL asks for a body cut short (.../ar.alafasy/3.mp3?short=1&rest=...).
+            var cdnBase = typeof(ReciterRegistry).GetField("CdnBase", BindingFlags.NonPublic | BindingFlags.Static);
+            var cdn = (string)cdnBase.GetValue(null);
+            cdnBase.SetValue(null, cdn + "ar.alafasy/3.mp3?short=1&rest=");
             try
             {
-                var run = (ShortDownload)domain.CreateInstanceAndUnwrap(typeof(ShortDownload).Assembly.FullName, typeof(ShortDownload).FullName);
-                Assert.False(run.Run(cdn + "ar.alafasy/3.mp3?short=1&rest="));
+                Assert.False(await new AudioService().DownloadAudio("quran", 2, "alafasy"));
             }
             finally
             {
-                Environment.SetEnvironmentVariable("NAMAZVAKTI_AUDIO_CDN_URL", cdn);
-                AppDomain.Unload(domain);
+                cdnBase.SetValue(null, cdn);
             }
 
             // Surah 201 is not served (404). Neither attempt may leave an .mp3 or a .part.
             Assert.False(await new AudioService().DownloadAudio("quran", 200, "alafasy"));
             Assert.Empty(Directory.GetFiles(Path.Combine(Quran, "alafasy")));
-        }
-
-        public sealed class ShortDownload : MarshalByRefObject
-        {
-            public bool Run(string cdn)
-            {
-                Environment.SetEnvironmentVariable("NAMAZVAKTI_AUDIO_CDN_URL", cdn);
-                return new AudioService().DownloadAudio("quran", 2, "alafasy").GetAwaiter().GetResult();
-            }
         }
 
         private sealed class Recorder : IProgress<int>

@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
 using NamazVaktiApp.Localization;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,12 +21,29 @@ namespace NamazVaktiApp.Tests
         /// <summary>Default settings, Turkish, and none of the files the program keeps in app data.</summary>
         public static void ResetState()
         {
+            FormsOnThisThread();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
             Settings.Default.Reset();
             Settings.Default.Reload();
             LocalizationManager.SetLanguage("tr", false);
             if (Directory.Exists(AppData)) Directory.Delete(AppData, true);
+        }
+
+        /// <summary>
+        /// Mono's WinForms context posts every await continuation to one control, made on the first
+        /// thread that used WinForms; xunit may run a test on another thread, so it is made again.
+        /// </summary>
+        private static void FormsOnThisThread()
+        {
+            var field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+            if (field.GetValue(null) is Control current && !current.InvokeRequired) return;
+            // Making a control installs the WinForms context on this thread; an async test keeps its own.
+            var context = SynchronizationContext.Current;
+            var control = new Control();
+            control.CreateControl();
+            field.SetValue(null, control);
+            SynchronizationContext.SetSynchronizationContext(context);
         }
 
         /// <summary>A district of the stand-in's data saved as the user's location (Kadıköy, İstanbul).</summary>
