@@ -146,7 +146,7 @@ namespace NamazVaktiApp.UI.Forms
             foreach (var label in flowLayout.Controls.OfType<Label>())
             {
                 // Monospace fonttan düşenleri (shortcut tuş kombinasyonu) atla
-                if (label.Font.Name == "Consolas")
+                if (label.Font.Name == "Consolas" || label.Name.StartsWith("keyLabel_"))
                     continue;
 
                 // İkon label'larını atla (null veya empty name)
