@@ -87,15 +87,7 @@ namespace NamazVaktiApp.UI.Forms
         private async void LoadUlkeler()
         {
             progressUlke.Visible = true;
-            try
-            {
-                ulkeler = await _newService.GetUlkelerAsync() ?? new List<UlkeResponse>();
-            }
-            catch (Exception ex)
-            {
-                StartupLog.Write($"Country list failed: {ex.Message}");
-                ulkeler = new List<UlkeResponse>();
-            }
+            ulkeler = await FetchList(_newService.GetUlkelerAsync, "Country");
             if (IsDisposed) return;
             progressUlke.Visible = false;
 
@@ -110,16 +102,7 @@ namespace NamazVaktiApp.UI.Forms
             ResetCombo(cmbSehir);
             ResetCombo(cmbIlce);
 
-            List<SehirResponse> loaded;
-            try
-            {
-                loaded = await _newService.GetSehirlerAsync(ulke.UlkeID) ?? new List<SehirResponse>();
-            }
-            catch (Exception ex)
-            {
-                StartupLog.Write($"City list failed: {ex.Message}");
-                loaded = new List<SehirResponse>();
-            }
+            var loaded = await FetchList(() => _newService.GetSehirlerAsync(ulke.UlkeID), "City");
             // A newer country choice made while this list was loading wins.
             if (IsDisposed || cmbUlke.SelectedItem != ulke) return;
 
@@ -134,22 +117,27 @@ namespace NamazVaktiApp.UI.Forms
             if (cmbSehir.SelectedItem is not SehirResponse sehir) return;
             ResetCombo(cmbIlce);
 
-            List<IlceResponse> loaded;
-            try
-            {
-                loaded = await _newService.GetIlcelerAsync(sehir.SehirID) ?? new List<IlceResponse>();
-            }
-            catch (Exception ex)
-            {
-                StartupLog.Write($"District list failed: {ex.Message}");
-                loaded = new List<IlceResponse>();
-            }
+            var loaded = await FetchList(() => _newService.GetIlcelerAsync(sehir.SehirID), "District");
             if (IsDisposed || cmbSehir.SelectedItem != sehir) return;
 
             ilceler = loaded;
             cmbIlce.Format -= CmbIlce_Format;
             cmbIlce.Format += CmbIlce_Format;
             FillCombo(cmbIlce, ilceler, i => i.GetLocalizedName(), i => i.IlceID == Settings.Default.SelectedIlceID, "DistrictLoadError");
+        }
+
+        /// <summary>A location list from the API; empty when it cannot be had.</summary>
+        private static async Task<List<T>> FetchList<T>(Func<Task<List<T>?>> fetch, string what)
+        {
+            try
+            {
+                return await fetch() ?? new List<T>();
+            }
+            catch (Exception ex)
+            {
+                StartupLog.Write($"{what} list failed: {ex.Message}");
+                return new List<T>();
+            }
         }
 
         private static void ResetCombo(ComboBox combo)
