@@ -11,6 +11,15 @@ namespace NamazVaktiApp
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
         /// <summary>
+        /// Mono writes a setting still at its default as an empty value, which reads back as "";
+        /// reassigning each one before a save makes every setting be written with its value.
+        /// </summary>
+        public Settings()
+        {
+            SettingsSaving += (s, e) => { foreach (SettingsProperty p in Properties) this[p.Name] = this[p.Name]; };
+        }
+
+        /// <summary>
         /// A district id is what every prayer-time lookup needs, so it alone decides.
         /// </summary>
         public bool HasLocationSelected() => !string.IsNullOrEmpty(SelectedIlceID);

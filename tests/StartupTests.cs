@@ -105,6 +105,7 @@ namespace NamazVaktiApp.Tests
             Assert.Equal(Color.FromArgb(13, 110, 253).ToArgb(), reread.ThemeColor);
             Assert.Equal(0.75, reread.Opacity);
             Assert.True(reread.HasLocationSelected());
+            Assert.Equal(("tr", "abdulbasit"), (reread.Language, reread.SelectedReciter)); // never assigned
         }
 
         // Picks Türkiye › İstanbul › the district and presses Save.
