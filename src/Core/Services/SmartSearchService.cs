@@ -173,9 +173,11 @@ namespace NamazVaktiApp.Core.Services
         public SearchResult AnalyzeSearch(string searchText)
         {
             // ToLower uses the current culture. Under Turkish culture an uppercase "I" becomes
-            // dotless "ı", so a query typed as "ISTIGFAR" becomes "ıstıgfar" and misses
-            // "istigfar". A null searchText throws here.
+            // dotless "ı", so query and keywords are compared with "ı" read as "i": "ISTIGFAR"
+            // finds "istigfar" and "AÇLIK" still finds "açlık". A null searchText throws here.
             searchText = searchText.ToLower().Trim();
+            var folded = searchText.Replace('ı', 'i');
+            var words = folded.Split();
             
             // OriginalQuery stores the lowercased, trimmed text, not the raw input.
             var result = new SearchResult
@@ -188,8 +190,9 @@ namespace NamazVaktiApp.Core.Services
             // intents. "korunma" is a keyword of both the protection prayers and Ayetel Kürsi.
             foreach (var intent in _intents.Values)
             {
-                // Anahtar kelimelerle eşleştir
-                if (intent.Keywords.Any(k => searchText.Contains(k)))
+                // Anahtar kelimelerle eşleştir: a keyword of three letters or fewer must be a whole
+                // word, so "sin" does not match inside "sinav".
+                if (intent.Keywords.Any(k => k.Length > 3 ? folded.Contains(k.Replace('ı', 'i')) : words.Contains(k)))
                 {
                     result.HasSmartMatch = true;
                     result.MatchedIntents.Add(intent);
@@ -212,13 +215,13 @@ namespace NamazVaktiApp.Core.Services
             
             // The query is not trimmed here. A trailing space only matches multi-word keywords
             // such as "evil eye" or "iyi geceler".
-            searchText = searchText.ToLower();
+            searchText = searchText.ToLower().Replace('ı', 'i');
             
             foreach (var intent in _intents.Values)
             {
                 // This is a prefix test on the keyword. "ko" matches korku, korunma and koruma,
                 // and "s" matches most intents.
-                if (intent.Keywords.Any(k => k.StartsWith(searchText)))
+                if (intent.Keywords.Any(k => k.Replace('ı', 'i').StartsWith(searchText)))
                 {
                     suggestions.Add(intent.DisplayName);
                 }

@@ -69,16 +69,20 @@ namespace NamazVaktiApp.Core.Services
         {
             try
             {
-                // Cache kontrolü
-                if (_cachedWeather != null && (DateTime.Now - _lastFetch).TotalMinutes < CACHE_MINUTES)
-                {
-                    return _cachedWeather;
-                }
-
                 // Invariant culture keeps "." as the decimal separator. Under tr-TR, 41.01 would
                 // be written "41,01" and break the query.
                 string latStr = lat.ToString(CultureInfo.InvariantCulture);
                 string lngStr = lng.ToString(CultureInfo.InvariantCulture);
+                // The coordinates and the language make the key, as the city query does on the other
+                // overload, so neither overload returns the other's cached place.
+                string cacheKey = latStr + "," + lngStr + "|" + ApiLanguage;
+
+                // Cache kontrolü
+                if (_cachedWeather != null && _lastFetchedCity == cacheKey && (DateTime.Now - _lastFetch).TotalMinutes < CACHE_MINUTES)
+                {
+                    return _cachedWeather;
+                }
+
                 string url = $"{BASE_URL}?lat={latStr}&lon={lngStr}&appid={API_KEY}&units=metric&lang={ApiLanguage}";
                 
                 var response = await _http.GetStringAsync(url);
@@ -98,6 +102,7 @@ namespace NamazVaktiApp.Core.Services
                 };
                 _cachedWeather = weather;
                 _lastFetch = DateTime.Now;
+                _lastFetchedCity = cacheKey;
                 return weather;
             }
             catch
