@@ -77,7 +77,7 @@ namespace NamazVaktiApp
         /// </summary>
         private async Task<bool> ShowLocationSettingsAsync()
         {
-            var settingsForm = ActivatorUtilities.CreateInstance<SettingsForm>(_services, true);
+            using var settingsForm = ActivatorUtilities.CreateInstance<SettingsForm>(_services, true);
             settingsForm.ShowDialog(this);
 
             if (Settings.Default.HasLocationSelected())
@@ -94,7 +94,7 @@ namespace NamazVaktiApp
 
             if (retryResult == ModernMessageBoxResult.Yes)
             {
-                var retryForm = ActivatorUtilities.CreateInstance<SettingsForm>(_services, true);
+                using var retryForm = ActivatorUtilities.CreateInstance<SettingsForm>(_services, true);
                 retryForm.ShowDialog(this);
 
                 return Settings.Default.HasLocationSelected();

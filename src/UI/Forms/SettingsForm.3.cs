@@ -622,7 +622,10 @@ public partial class SettingsForm : ModernForm
 
                 Control colorBox = previewPanel?.Controls.OfType<Panel>().FirstOrDefault(p => p.Name == "themeColorBox");
                 if (colorBox != null)
+                {
+                    colorBox.BackColor = colorBtn.BackColor;
                     colorBox.Invalidate();
+                }
 
                 var rgbLbl = previewPanel?.Controls.OfType<Label>().FirstOrDefault(l => l.Name == "themeRGBLabel");
                 if (rgbLbl != null)
@@ -659,6 +662,7 @@ public partial class SettingsForm : ModernForm
             // A separate ToolTip is created for each swatch.
             var tooltip = new ToolTip();
             tooltip.SetToolTip(colorBtn, localizedColorName);
+            colorBtn.Disposed += (s, e) => tooltip.Dispose();
 
             grpTheme.Controls.Add(colorBtn);
         }
@@ -781,6 +785,7 @@ public partial class SettingsForm : ModernForm
         };
         ToolTip tt = new ToolTip();
         tt.SetToolTip(randomColorBtn, LocalizationExtensions.Localized("TryMyLuck"));
+        randomColorBtn.Disposed += (s, e) => tt.Dispose();
         randomColorBtn.Click += (s, e) =>
         {
             var rnd = new Random();
@@ -824,7 +829,7 @@ public partial class SettingsForm : ModernForm
 
         grpTheme.Controls.Add(randomColorBtn);
 
-        // Takes its colour from the settings when built. Later swatch clicks only invalidate it.
+        // Takes its colour from the settings when built. Swatch and random-colour clicks recolour it.
         var previewColor = new Panel
         {
             Location = new Point(10, 7),

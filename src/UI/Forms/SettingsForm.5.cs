@@ -413,7 +413,8 @@ namespace NamazVaktiApp.UI.Forms
                 using var path = GetRoundedRectPath(new Rectangle(0, 0, muteDetailsPanel.Width - 1, muteDetailsPanel.Height - 1), 8);
                 using var pen = new Pen(Color.FromArgb(230, 232, 235), 1);
                 // Fill before drawing the border so the outline stays visible on top.
-                e.Graphics.FillPath(new SolidBrush(muteDetailsPanel.BackColor), path);
+                using var fill = new SolidBrush(muteDetailsPanel.BackColor);
+                e.Graphics.FillPath(fill, path);
                 e.Graphics.DrawPath(pen, path);
             };
             grpAutoMute.Controls.Add(muteDetailsPanel);
@@ -551,7 +552,8 @@ namespace NamazVaktiApp.UI.Forms
                 // inside, and the fill comes before the outline.
                 using var path = GetRoundedRectPath(new Rectangle(0, 0, soundDetailsPanel.Width - 1, soundDetailsPanel.Height - 1), 8);
                 using var pen = new Pen(Color.FromArgb(230, 232, 235), 1);
-                e.Graphics.FillPath(new SolidBrush(soundDetailsPanel.BackColor), path);
+                using var fill = new SolidBrush(soundDetailsPanel.BackColor);
+                e.Graphics.FillPath(fill, path);
                 e.Graphics.DrawPath(pen, path);
             };
             grpNotificationSound.Controls.Add(soundDetailsPanel);
@@ -638,7 +640,8 @@ namespace NamazVaktiApp.UI.Forms
             {
                 e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 using var path = GetRoundedRectPath(new Rectangle(0, 0, btnTestSound.Width - 1, btnTestSound.Height - 1), 6);
-                e.Graphics.FillPath(new SolidBrush(btnTestSound.BackColor), path);
+                using var fill = new SolidBrush(btnTestSound.BackColor);
+                e.Graphics.FillPath(fill, path);
                 TextRenderer.DrawText(e.Graphics, btnTestSound.Text, btnTestSound.Font, new Rectangle(0, 0, btnTestSound.Width, btnTestSound.Height), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             };
             

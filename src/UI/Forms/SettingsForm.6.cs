@@ -36,6 +36,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             Settings.Default.ShowLocation = swShowLocation.Checked;
             Settings.Default.ShowPrayerTable = swShowPrayerTable.Checked;
             Settings.Default.ShowNextPrayer = swShowNextPrayer.Checked;
+            Settings.Default.ShowQuickAccess = swShowQuickAccess.Checked;
             Settings.Default.BannerDuration = bannerSlider.Value;
             Settings.Default.MuteBeforeMinutes = (int)numMuteBefore.Value;
             Settings.Default.MuteAfterMinutes = (int)numMuteAfter.Value;
@@ -559,7 +560,8 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
                 NamazVaktiApp.Core.Services.SmartMonthlyCache.Clear();
                 _weatherService?.ClearCache();
 
-                // Reload weather and prayer times for new location
+                // Reload calendar, weather and prayer times for new location
+                _ = LoadMonthlyCalendar();
                 _ = UpdateWeatherDisplay();
                 _ = LoadDashboardPrayerTimes();
             }

@@ -43,6 +43,7 @@ namespace NamazVaktiApp.UI.Forms
         private async Task InitializeTimersAfterDelayAsync()
         {
             await Task.Delay(1000);
+            if (IsDisposed) return; // closed meanwhile: no timers for a disposed form
 
             // After the await the code may be on a pool thread, so the timer set-up is sent to the
             // UI thread through Invoke.
@@ -61,6 +62,7 @@ namespace NamazVaktiApp.UI.Forms
             }
 
             await Task.Delay(3000);
+            if (IsDisposed) return;
 
             if (InvokeRequired)
             {

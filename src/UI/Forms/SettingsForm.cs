@@ -84,6 +84,7 @@ namespace NamazVaktiApp.UI.Forms
         private ComboBox cmbAskPrayedDelay;
         private Label lblAskPrayedDelayUnit;
         private Color _lastAppliedThemeColor = Color.Empty;
+        private bool _apiErrorShown;
 
         public SettingsForm(NewPrayerTimeService newService, bool forceLocationTab = false, Action<double> onOpacityChanged = null, Action onAnySettingChanged = null)
         {
@@ -114,6 +115,7 @@ namespace NamazVaktiApp.UI.Forms
             {
                 // Timers start only after the form is first shown, plus a short delay.
                 await Task.Delay(100);
+                if (IsDisposed) return; // closed meanwhile: no timers for a disposed form
                 InitializeActivePrayerTimer();
                 InitializeWeatherTimer();
                 InitializeCountdownTimer();
@@ -203,7 +205,7 @@ namespace NamazVaktiApp.UI.Forms
                 if (card != null)
                 {
                     UpdateCardBadge(card, i == activeIndex);
-                    card.Tag = (i == activeIndex) ? "active" : "normal";
+                    card.Tag = i; // the index stays the tag, so the next refresh finds the card again
                     card.Invalidate();
                 }
             }
@@ -348,13 +350,13 @@ namespace NamazVaktiApp.UI.Forms
         private void InitializeWeatherTimer()
         {
             // İlk kez hemen güncelle
-            Task.Run(async () =>
+            BeginInvoke(new Action(async () =>
             {
                 // The first weather fetch comes after 1 s instead of waiting for the first
-                // 30-minute tick.
+                // 30-minute tick, on the UI thread where the labels it reads and writes live.
                 await Task.Delay(1000);
                 await UpdateWeatherDisplay();
-            });
+            }));
 
             weatherTimer = new Timer();
             weatherTimer.Interval = 1800000; // 30 dakika
@@ -536,7 +538,8 @@ namespace NamazVaktiApp.UI.Forms
 
             // Up to three attempts. A null result also retries, waiting 1 s, 2 s and then 4 s, so
             // three null results take about 7 s before null is returned. An exception on the third
-            // attempt shows the error box and returns at once, without the last delay.
+            // attempt shows the error box, unless one was shown since the last success, and
+            // returns at once, without the last delay.
             for (int retry = 0; retry < maxRetries; retry++)
             {
                 try
@@ -549,12 +552,19 @@ namespace NamazVaktiApp.UI.Forms
                         Settings.Default.SelectedIlceAdi);
 
                     if (times != null)
+                    {
+                        _apiErrorShown = false;
                         return times;
+                    }
                 }
                 catch (Exception ex)
                 {
                     if (retry == maxRetries - 1)
                     {
+                        // The countdown calls this every second: one box stands for an outage
+                        // until a fetch succeeds again.
+                        if (_apiErrorShown) return null;
+                        _apiErrorShown = true;
                         ModernMessageBox.Show(
                             string.Format("ApiConnectionError".Localized(), ex.Message).Replace("\\n", Environment.NewLine),
                             "ConnectionErrorTitle".Localized(),

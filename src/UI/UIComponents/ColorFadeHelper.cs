@@ -52,12 +52,13 @@ namespace NamazVaktiApp.UI.UIComponents
         {
             if (_label.IsDisposed) return;
             _isFading = false;
+            // A pulse started during another keeps that one's base, not its shifted colour.
+            if (!_isPulsing) _pulseBaseColor = _label.ForeColor;
             _isPulsing = true;
             _pulseProgress = 0f;
             // Pulse lasts at least 60 ms (3 ticks), and amplitude is clamped to 0..120.
             _pulseDurationMs = Math.Max(60, durationMs);
             _pulseAmplitude = Math.Max(0, Math.Min(120, amplitude));
-            _pulseBaseColor = _label.ForeColor;
             if (!_timer.Enabled)
                 _timer.Start();
         }

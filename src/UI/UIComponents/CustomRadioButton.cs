@@ -35,10 +35,11 @@ namespace NamazVaktiApp.UI.UIComponents
             if (Checked)
             {
                 using (Pen outline = new Pen(themeColor, 1.5f))
+                using (SolidBrush dot = new SolidBrush(themeColor))
                 {
                     e.Graphics.DrawEllipse(outline, outerCircle);
                     // The 7 px dot at offset 3 is centered in the 13 px circle (3 + 7 + 3 = 13).
-                    e.Graphics.FillEllipse(new SolidBrush(themeColor), outerCircle.X + 3, outerCircle.Y + 3, 7, 7);
+                    e.Graphics.FillEllipse(dot, outerCircle.X + 3, outerCircle.Y + 3, 7, 7);
                 }
             }
             else
