@@ -5,7 +5,7 @@ namespace NamazVaktiApp.Helpers
         /// <summary>
         /// Pen width of the ring that marks the chosen theme swatch.
         /// </summary>
-        public const float CHECKMARK_LINE_WIDTH = 3f;
+        public const float SELECTED_SWATCH_RING_WIDTH = 3f;
 
         public static Color LoadSavedThemeColor()
         {

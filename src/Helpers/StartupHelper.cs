@@ -22,7 +22,7 @@ namespace NamazVaktiApp.Helpers
 
         private static string ExePath => System.Reflection.Assembly.GetEntryAssembly()?.Location ?? Application.ExecutablePath;
 
-        public static bool AddRemoveStartup()
+        public static bool AddStartup()
         {
             try
             {

@@ -106,10 +106,10 @@ public static class VersionChecker
             if (last != DateTime.MinValue && last <= now && now - last < minInterval)
                 return null;
 
-            // checked_ is true only when some source actually answered. Failed checks leave
+            // wasChecked is true only when some source actually answered. Failed checks leave
             // LastUpdateCheck untouched, so the next scheduled call retries.
-            var (checked_, info) = _isPackaged ? await CheckStoreAsync(ownerHwnd) : await CheckWebAsync();
-            if (checked_)
+            var (wasChecked, info) = _isPackaged ? await CheckStoreAsync(ownerHwnd) : await CheckWebAsync();
+            if (wasChecked)
             {
                 Settings.Default.LastUpdateCheck = DateTime.Now;
                 Settings.Default.Save();

@@ -240,7 +240,7 @@ namespace NamazVaktiApp.Core.Services
             var w30Full = WindowOk(last30, 6, r => r.IsFullDay);
             // Counts days with at least one completed prayer, not only full days. This feeds the
             // days_tracked badges.
-            int fullDayCount = data.Records.Values.Count(r => r.CompletedCount > 0);
+            int trackedDayCount = data.Records.Values.Count(r => r.CompletedCount > 0);
 
             // fajr_100 needs Fajr on every one of the last 100 days, with no excused allowance.
             // qada_cleared also needs at least one paid make-up, so a user who never owed any does
@@ -269,8 +269,8 @@ namespace NamazVaktiApp.Core.Services
                 ["prayers_100"] = streaks.TotalPrayersCompleted >= 100,
                 ["prayers_500"] = streaks.TotalPrayersCompleted >= 500,
                 ["prayers_1000"] = streaks.TotalPrayersCompleted >= 1000,
-                ["days_tracked_30"] = fullDayCount >= 30,
-                ["days_tracked_100"] = fullDayCount >= 100,
+                ["days_tracked_30"] = trackedDayCount >= 30,
+                ["days_tracked_100"] = trackedDayCount >= 100,
                 ["ramadan_complete"] = RamadanComplete(tracking, data.RamadanStart),
                 ["friday_4"] = FridaysOk(tracking, 4, 1),
                 ["friday_13"] = FridaysOk(tracking, 13, 2),

@@ -31,11 +31,11 @@ public class NewPrayerTimeService
 
         // 2. Fetch from API with retry (max 3 attempts)
         List<VakitGun>? vakitler = null;
-        int maxRetries = 3;
+        int maxAttempts = 3;
 
         // Up to 3 attempts. Failures wait 1 s then 2 s before retrying. An empty or null reply
         // does not throw, so the next attempt starts without delay.
-        for (int attempt = 1; attempt <= maxRetries; attempt++)
+        for (int attempt = 1; attempt <= maxAttempts; attempt++)
         {
             try
             {
@@ -48,7 +48,7 @@ public class NewPrayerTimeService
                 // Log error but continue to retry or use cache
                 System.Diagnostics.Debug.WriteLine($"[NewPrayerTimeService] API attempt {attempt} failed: {ex.Message}");
                 
-                if (attempt < maxRetries)
+                if (attempt < maxAttempts)
                     await Task.Delay(1000 * attempt); // Linear backoff
             }
         }
@@ -138,15 +138,15 @@ public class NewPrayerTimeService
 
         // Re-read from the cache rather than the returned list, because the cache decides which
         // entry is today. It can still be null.
-        var best = SmartMonthlyCache.GetToday();
-        if (best == null) // diagnostic
+        var today = SmartMonthlyCache.GetToday();
+        if (today == null) // diagnostic
         {
-            var dbg = SmartMonthlyCache.Load();
-            if (dbg?.Vakitler != null)
-                foreach (var v in dbg.Vakitler.Take(5))
+            var cache = SmartMonthlyCache.Load();
+            if (cache?.Vakitler != null)
+                foreach (var v in cache.Vakitler.Take(5))
                     System.Diagnostics.Debug.WriteLine($"[GetToday] fallback: cached.IlceID={v.IlceID} MiladiKisa={v.MiladiTarihKisa}");
         }
-        return best;
+        return today;
     }
 
     public async Task<VakitGun?> GetTomorrowAsync(string ilceID, string ilceAdi)
@@ -160,9 +160,9 @@ public class NewPrayerTimeService
 
     public async Task<List<VakitGun>?> GetNext7DaysAsync(string ilceID, string ilceAdi)
     {
-        var inMemory = SmartMonthlyCache.GetNextDays(7);
+        var cachedDays = SmartMonthlyCache.GetNextDays(7);
         // Fewer than 7 cached days triggers a full load; the result can still hold fewer than 7.
-        if (inMemory.Count >= 7) return inMemory;
+        if (cachedDays.Count >= 7) return cachedDays;
 
         await LoadPrayerTimesAsync(ilceID, ilceAdi);
         return SmartMonthlyCache.GetNextDays(7);

@@ -58,11 +58,11 @@ public class PrayerTrackingService
             var options = new JsonSerializerOptions { WriteIndented = true };
             NamazVaktiApp.Helpers.SafeFile.WriteAllTextAtomic(DataFile, JsonSerializer.Serialize(_data, options));
         }
-        catch (Exception x)
+        catch (Exception ex)
         {
             // A failed write is only logged; the in-memory change stays and goes out with the next
             // successful Save.
-            NamazVaktiApp.Helpers.StartupLog.Write($"Prayer tracking save failed: {x.Message}");
+            NamazVaktiApp.Helpers.StartupLog.Write($"Prayer tracking save failed: {ex.Message}");
         }
     }
 
@@ -163,7 +163,7 @@ public class PrayerTrackingService
         var today = DateTime.Today;
         int currentStreak = 0;
         int longestStreak = 0;
-        int tempStreak = 0;
+        int runningStreak = 0;
         bool streakBroken = false;
 
         for (int i = 0; i < 365; i++)
@@ -181,18 +181,18 @@ public class PrayerTrackingService
 
             if (isFullDay)
             {
-                tempStreak++;
-                if (!streakBroken) currentStreak = tempStreak;
+                runningStreak++;
+                if (!streakBroken) currentStreak = runningStreak;
             }
             else
             {
                 streakBroken = true;
-                longestStreak = Math.Max(longestStreak, tempStreak);
-                tempStreak = 0;
+                longestStreak = Math.Max(longestStreak, runningStreak);
+                runningStreak = 0;
             }
         }
 
-        longestStreak = Math.Max(longestStreak, tempStreak);
+        longestStreak = Math.Max(longestStreak, runningStreak);
 
         // Only days with at least one prayer count, across all stored records and not just the
         // last 365 days. Example: 3 days with 12 prayers gives 12 / 15 * 100 = 80.0.

@@ -44,7 +44,7 @@ namespace NamazVaktiApp.Core.Services
         /// MinValue makes the first age check exceed 30 minutes, so the first call always fetches.
         /// </summary>
         private DateTime _lastFetch = DateTime.MinValue;
-        private string? _lastFetchedCity;
+        private string? _lastCacheKey;
         private const int CACHE_MINUTES = 30; // 30 dakika cache
 
         /// <summary>
@@ -78,15 +78,15 @@ namespace NamazVaktiApp.Core.Services
                 string cacheKey = latStr + "," + lngStr + "|" + ApiLanguage;
 
                 // Cache kontrolü
-                if (_cachedWeather != null && _lastFetchedCity == cacheKey && (DateTime.Now - _lastFetch).TotalMinutes < CACHE_MINUTES)
+                if (_cachedWeather != null && _lastCacheKey == cacheKey && (DateTime.Now - _lastFetch).TotalMinutes < CACHE_MINUTES)
                 {
                     return _cachedWeather;
                 }
 
                 string url = $"{BASE_URL}?lat={latStr}&lon={lngStr}&appid={API_KEY}&units=metric&lang={ApiLanguage}";
                 
-                var response = await _http.GetStringAsync(url);
-                var result = JsonSerializer.Deserialize<OpenWeatherResponse>(response);
+                var json = await _http.GetStringAsync(url);
+                var result = JsonSerializer.Deserialize<OpenWeatherResponse>(json);
                 
                 // Nothing is cached on this path or on any exception, so the next call fetches
                 // again.
@@ -102,7 +102,7 @@ namespace NamazVaktiApp.Core.Services
                 };
                 _cachedWeather = weather;
                 _lastFetch = DateTime.Now;
-                _lastFetchedCity = cacheKey;
+                _lastCacheKey = cacheKey;
                 return weather;
             }
             catch
@@ -125,7 +125,7 @@ namespace NamazVaktiApp.Core.Services
 
                 // Önbellek kontrolü (city+country+dil bazlı)
                 if (_cachedWeather != null
-                    && _lastFetchedCity == cacheKey
+                    && _lastCacheKey == cacheKey
                     && (DateTime.Now - _lastFetch).TotalMinutes < CACHE_MINUTES)
                 {
                     return _cachedWeather;
@@ -134,8 +134,8 @@ namespace NamazVaktiApp.Core.Services
                 // Escaping turns spaces into %20 and the comma in "Ankara,TR" into %2C.
                 string url = $"{BASE_URL}?q={Uri.EscapeDataString(query)}&appid={API_KEY}&units=metric&lang={ApiLanguage}";
                 
-                var response = await _http.GetStringAsync(url);
-                var result = JsonSerializer.Deserialize<OpenWeatherResponse>(response);
+                var json = await _http.GetStringAsync(url);
+                var result = JsonSerializer.Deserialize<OpenWeatherResponse>(json);
                 
                 if (result == null || result.weather == null || result.weather.Count == 0)
                     return null;
@@ -149,7 +149,7 @@ namespace NamazVaktiApp.Core.Services
                 };
                 _cachedWeather = weather;
                 _lastFetch = DateTime.Now;
-                _lastFetchedCity = cacheKey;
+                _lastCacheKey = cacheKey;
                 return weather;
             }
             catch (Exception)
@@ -189,7 +189,7 @@ namespace NamazVaktiApp.Core.Services
             // MinValue and a null key make both overloads fetch on their next call.
             _cachedWeather = null;
             _lastFetch = DateTime.MinValue;
-            _lastFetchedCity = null;
+            _lastCacheKey = null;
         }
     }
 

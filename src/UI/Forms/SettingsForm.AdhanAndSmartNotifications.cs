@@ -62,7 +62,7 @@ namespace NamazVaktiApp.UI.Forms
         /// Segmented adhan sound selector, one row per prayer, backed by
         /// PrayerAudioManager.
         /// </summary>
-        private void CreateAdhanTabSegments(TabPage tab)
+        private void CreateAdhanTab(TabPage tab)
         {
             const int left = 28;
             int y = 28;

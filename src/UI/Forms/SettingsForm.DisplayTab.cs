@@ -22,9 +22,8 @@ namespace NamazVaktiApp.UI.Forms
             // Two-column layout.
             int colX  = 28;
             int colW  = 380;
-            int col1  = colX;
             // 28 + 380 + 20 = 428, a 20-px gap between the two columns.
-            int col2  = col1 + colW + 20;   // 428
+            int col2  = colX + colW + 20;   // 428
             int startY = 28;
             int gh     = 360;               // group panel height
             int lw     = 360;               // location panel width
@@ -32,7 +31,7 @@ namespace NamazVaktiApp.UI.Forms
             var grpDisplay = new GroupBox
             {
                 Text     = "📺 " + "DisplaySettings".Localized(),
-                Location = new Point(col1, startY),
+                Location = new Point(colX, startY),
                 Size     = new Size(colW, gh),
                 Font     = new Font("Segoe UI Semibold", 10f),
                 ForeColor= Color.FromArgb(70, 75, 85),
@@ -40,9 +39,9 @@ namespace NamazVaktiApp.UI.Forms
             };
             tab.Controls.Add(grpDisplay);
 
-            // Each toggle row is lit = 34 px below the previous one, giving rows at 35, 69, 103,
+            // Each toggle row is rowGap = 34 px below the previous one, giving rows at 35, 69, 103,
             // 137, 171 and 205.
-            int dy = 35, lit = 34;
+            int dy = 35, rowGap = 34;
 
             // Checked is set from settings here, before the CheckedChanged handlers are attached
             // further down, so this initial value is not saved back. The same holds for the other
@@ -50,36 +49,36 @@ namespace NamazVaktiApp.UI.Forms
             swShowTime = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowTime, Name = "swShowTime" };
             var lblShowTime = new Label { Text = "ShowTime".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowTime" };
             grpDisplay.Controls.Add(swShowTime); grpDisplay.Controls.Add(lblShowTime);
-            dy += lit;
+            dy += rowGap;
 
             swShowDate = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowDate, Name = "swShowDate" };
             var lblShowDate = new Label { Text = "ShowDate".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowDate" };
             grpDisplay.Controls.Add(swShowDate); grpDisplay.Controls.Add(lblShowDate);
-            dy += lit;
+            dy += rowGap;
 
             swShowLocation = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowLocation, Name = "swShowLocation" };
             var lblShowLocation = new Label { Text = "ShowLocation".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowLocation" };
             grpDisplay.Controls.Add(swShowLocation); grpDisplay.Controls.Add(lblShowLocation);
-            dy += lit;
+            dy += rowGap;
 
             swShowPrayerTable = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowPrayerTable, Name = "swShowPrayerTable" };
             var lblShowPrayerTable = new Label { Text = "ShowPrayerTimes".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowPrayerTable" };
             grpDisplay.Controls.Add(swShowPrayerTable); grpDisplay.Controls.Add(lblShowPrayerTable);
-            dy += lit;
+            dy += rowGap;
 
             swShowNextPrayer = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowNextPrayer, Name = "swShowNextPrayer" };
             var lblShowNextPrayer = new Label { Text = "ShowNextPrayer".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowNextPrayer" };
             grpDisplay.Controls.Add(swShowNextPrayer); grpDisplay.Controls.Add(lblShowNextPrayer);
-            dy += lit;
+            dy += rowGap;
 
             swShowQuickAccess = new ToggleSwitch { Location = new Point(15, dy), Width = 38, Height = 20, Checked = Settings.Default.ShowQuickAccess, Name = "swShowQuickAccess" };
             var lblShowQuickAccess = new Label { Text = "TrayShowQuickAccess".Localized(), Location = new Point(65, dy - 1), AutoSize = true, ForeColor = Color.FromArgb(55, 60, 70), Font = new Font("Segoe UI", 9f), Name = "lblShowQuickAccess" };
             grpDisplay.Controls.Add(swShowQuickAccess); grpDisplay.Controls.Add(lblShowQuickAccess);
-            dy += lit;
+            dy += rowGap;
 
             // The returned y is the next free row. The note below is placed there, so it always
             // follows the last toggle.
-            dy = AddExtraDisplayToggles(grpDisplay, dy, lit);
+            dy = AddExtraDisplayToggles(grpDisplay, dy, rowGap);
 
             var lblDisplayNote = new Label
             {
@@ -219,18 +218,18 @@ namespace NamazVaktiApp.UI.Forms
             // example, a value of 75 is stored as 0.75.
             opacitySlider = new SoftOpacitySlider { Location = new Point(80, oy - 5), Width = 620, Height = 50, Minimum = 30, Maximum = 100 };
             opacitySlider.ValueChanged += (s, e) => {
-                double val = (double)opacitySlider.Value / 100.0;
+                double opacity = opacitySlider.Value / 100.0;
                 // While _loading, the value is not saved, but onOpacityChanged and the label below
                 // still update. This keeps the preview and text in step with values set during
                 // loading.
                 if (!_loading)
                 {
-                    Settings.Default.Opacity = val;
+                    Settings.Default.Opacity = opacity;
                     Settings.Default.Save();
                 }
                 
                 // Invoked on every change, including during loading.
-                onOpacityChanged?.Invoke(val);
+                onOpacityChanged?.Invoke(opacity);
 
                 lblOpacityValue.Text = "%" + opacitySlider.Value;
                 // The colour is re-read from the theme settings on each move, so a theme change

@@ -247,7 +247,7 @@ namespace NamazVaktiApp.UI.Forms
             
             if (swStartup.Checked)
             {
-                StartupHelper.AddRemoveStartup();
+                StartupHelper.AddStartup();
             }
             else
             {
@@ -458,7 +458,7 @@ namespace NamazVaktiApp.UI.Forms
             e.Graphics.DrawPath(pen, path);
         }
 
-        private void ReciterButton_Click(Panel reciterBtn, GroupBox grpReciter)
+        private void ReciterButton_Click(Panel reciterPanel, GroupBox grpReciter)
         {
             if (_loading) return;
 
@@ -473,31 +473,31 @@ namespace NamazVaktiApp.UI.Forms
                 }
             }
 
-            reciterBtn.BackColor = Color.FromArgb(230, 245, 255);
-            reciterBtn.Invalidate();
+            reciterPanel.BackColor = Color.FromArgb(230, 245, 255);
+            reciterPanel.Invalidate();
             // A null Tag stores a null reciter.
-            Settings.Default.SelectedReciter = reciterBtn.Tag?.ToString();
+            Settings.Default.SelectedReciter = reciterPanel.Tag?.ToString();
             Settings.Default.Save();
             onAnySettingChanged?.Invoke();
         }
 
-        private static void ReciterButton_MouseEnter(Panel reciterBtn)
+        private static void ReciterButton_MouseEnter(Panel reciterPanel)
         {
             // Hover never changes the colour of the selected reciter, so its highlight stays.
-            if (reciterBtn.Tag?.ToString() != Settings.Default.SelectedReciter)
+            if (reciterPanel.Tag?.ToString() != Settings.Default.SelectedReciter)
             {
-                reciterBtn.BackColor = Color.FromArgb(245, 248, 252);
-                reciterBtn.Invalidate();
+                reciterPanel.BackColor = Color.FromArgb(245, 248, 252);
+                reciterPanel.Invalidate();
             }
         }
 
-        private static void ReciterButton_MouseLeave(Panel reciterBtn)
+        private static void ReciterButton_MouseLeave(Panel reciterPanel)
         {
             // Same check as MouseEnter, so leaving the selected panel keeps its highlight.
-            if (reciterBtn.Tag?.ToString() != Settings.Default.SelectedReciter)
+            if (reciterPanel.Tag?.ToString() != Settings.Default.SelectedReciter)
             {
-                reciterBtn.BackColor = Color.White;
-                reciterBtn.Invalidate();
+                reciterPanel.BackColor = Color.White;
+                reciterPanel.Invalidate();
             }
         }
     }

@@ -176,7 +176,7 @@ public partial class SettingsForm : ModernForm
         CreateAudioControlTab(tabAudio);
         CreateShortcutsTab(tabShortcuts);
         CreateDisplayTab(tabAppearance);
-        CreateAdhanTabSegments(tabAdhan);
+        CreateAdhanTab(tabAdhan);
 
         tabControl.SelectedIndexChanged += (s, e) =>
         {
@@ -198,13 +198,13 @@ public partial class SettingsForm : ModernForm
 
     private void CreateGeneralTab(TabPage tab)
     {
-        int colWidth = 400;
+        int leftColWidth = 400;
         int gap = 20; 
 
-        int col2X = 28; 
+        int leftColX = 28; 
         // The right column starts at 28 + 400 + 20 = 448 and the right groups are 340 px wide,
         // ending at 788.
-        int col1X = col2X + colWidth + gap; 
+        int rightColX = leftColX + leftColWidth + gap; 
 
         int row1Y = 28;
 
@@ -212,8 +212,8 @@ public partial class SettingsForm : ModernForm
         {
             Name = "grpLanguage",
             Text = "🌐 " + LocalizationExtensions.Localized("Language"),
-            Location = new Point(col2X, row1Y),
-            Size = new Size(colWidth, 110),
+            Location = new Point(leftColX, row1Y),
+            Size = new Size(leftColWidth, 110),
             Font = new Font("Segoe UI Semibold", 10),
             ForeColor = Color.FromArgb(70, 75, 85)
         };
@@ -296,14 +296,13 @@ public partial class SettingsForm : ModernForm
         }
         grpLanguage.Controls.Add(radioEnglish);
 
-        int x2 = col1X;
-        int width2 = 340;
+        int rightColWidth = 340;
 
         var grpSystem = new GroupBox
         {
             Text = "📌 " + LocalizationExtensions.Localized("SystemSettings"),
-            Location = new Point(x2, row1Y),
-            Size = new Size(width2, 110),
+            Location = new Point(rightColX, row1Y),
+            Size = new Size(rightColWidth, 110),
             Font = new Font("Segoe UI Semibold", 10),
             ForeColor = Color.FromArgb(70, 75, 85),
             Name = "grpSystem"
@@ -426,8 +425,8 @@ public partial class SettingsForm : ModernForm
         {
             Name = "grpDoubleClick",
             Text = "🖱️ " + LocalizationExtensions.Localized("DoubleClickBehavior"),
-            Location = new Point(col2X, row2Y),
-            Size = new Size(colWidth, 220),
+            Location = new Point(leftColX, row2Y),
+            Size = new Size(leftColWidth, 220),
             Font = new Font("Segoe UI Semibold", 10),
             ForeColor = Color.FromArgb(70, 75, 85),
         };
@@ -441,11 +440,11 @@ public partial class SettingsForm : ModernForm
             Font = new Font("Segoe UI", 8),
             ForeColor = Color.FromArgb(100, 105, 115),
             AutoSize = true,
-            MaximumSize = new Size(colWidth - 30, 0)
+            MaximumSize = new Size(leftColWidth - 30, 0)
         };
         grpDoubleClick.Controls.Add(lblDesc);
 
-        // The radios start below the description after it wraps at colWidth - 30 = 370 px, so a
+        // The radios start below the description after it wraps at leftColWidth - 30 = 370 px, so a
         // longer translation pushes them down. Four radios 30 px apart end at radioY + 90, which
         // must stay inside the 220 px group.
         int radioY = 50 + lblDesc.Height;
@@ -504,8 +503,8 @@ public partial class SettingsForm : ModernForm
         var grpTheme = new GroupBox
         {
             Text = "🎨 " + LocalizationExtensions.Localized("ThemeSettings"),
-            Location = new Point(x2, row2Y),
-            Size = new Size(width2, 220),
+            Location = new Point(rightColX, row2Y),
+            Size = new Size(rightColWidth, 220),
             Font = new Font("Segoe UI Semibold", 10),
             ForeColor = Color.FromArgb(70, 75, 85),
             Name = "grpTheme"
@@ -517,7 +516,7 @@ public partial class SettingsForm : ModernForm
             Name = "lblThemeDesc",
             Text = LocalizationExtensions.Localized("ThemeShortDescription"),
             Location = new Point(15, 25),
-            Size = new Size(width2 - 30, 30),
+            Size = new Size(rightColWidth - 30, 30),
             Font = new Font("Segoe UI", 8),
             ForeColor = Color.FromArgb(100, 105, 115)
         };
@@ -554,12 +553,12 @@ public partial class SettingsForm : ModernForm
             int rowIndex = i / colorsPerRow;
             int colIndex = i % colorsPerRow;
 
-            int x = 15 + (colIndex * (buttonSize + buttonSpacing));
-            int y_ = colorY + (rowIndex * (buttonSize + buttonSpacing));
+            int swatchX = 15 + (colIndex * (buttonSize + buttonSpacing));
+            int swatchY = colorY + (rowIndex * (buttonSize + buttonSpacing));
 
             var colorBtn = new Panel
             {
-                Location = new Point(x, y_),
+                Location = new Point(swatchX, swatchY),
                 Size = new Size(buttonSize, buttonSize),
                 BackColor = color,
                 Cursor = Cursors.Hand,
@@ -582,7 +581,7 @@ public partial class SettingsForm : ModernForm
                     if (colorBtn.BackColor.ToArgb() == currentThemeColor.ToArgb())
                     {
                         var contrast = NamazVaktiApp.Helpers.ColorHelper.GetContrastColor(colorBtn.BackColor);
-                        using (var pen = new Pen(contrast, NamazVaktiApp.Helpers.ColorHelper.CHECKMARK_LINE_WIDTH))
+                        using (var pen = new Pen(contrast, NamazVaktiApp.Helpers.ColorHelper.SELECTED_SWATCH_RING_WIDTH))
                         {
                             e.Graphics.DrawEllipse(pen, rect);
                         }
@@ -673,7 +672,7 @@ public partial class SettingsForm : ModernForm
         var previewPanel = new Panel
         {
             Location = new Point(15, colorY),
-            Size = new Size(width2 - 30 - 45, 35),
+            Size = new Size(rightColWidth - 30 - 45, 35),
             BackColor = Color.FromArgb(248, 249, 252),
             Name = "themePreviewPanel"
         };
@@ -790,39 +789,39 @@ public partial class SettingsForm : ModernForm
         {
             var rnd = new Random();
             // Each component is 0 to 255 inclusive, because Next's upper bound is exclusive.
-            var col = Color.FromArgb(rnd.Next(0, 256), rnd.Next(0, 256), rnd.Next(0, 256));
+            var randomColor = Color.FromArgb(rnd.Next(0, 256), rnd.Next(0, 256), rnd.Next(0, 256));
 
             
 
-            randomColorBtn.Tag = col;
+            randomColorBtn.Tag = randomColor;
             randomColorBtn.Invalidate();
 
             Control pnlPreview = grpTheme.Controls.OfType<Panel>().FirstOrDefault(p => p.Name == "themePreviewPanel");
             var colorBox = pnlPreview?.Controls.OfType<Panel>().FirstOrDefault(p => p.Name == "themeColorBox");
             if (colorBox != null)
             {
-                colorBox.Tag = col;
-                colorBox.BackColor = col;
+                colorBox.Tag = randomColor;
+                colorBox.BackColor = randomColor;
                 colorBox.Invalidate();
             }
             var rgbLabel = pnlPreview?.Controls.OfType<Label>().FirstOrDefault(l => l.Name == "themeRGBLabel");
             if (rgbLabel != null)
-                rgbLabel.Text = $"RGB({col.R}, {col.G}, {col.B})";
+                rgbLabel.Text = $"RGB({randomColor.R}, {randomColor.G}, {randomColor.B})";
 
             grpTheme.Invalidate();
 
             // As with the swatches, the random colour is stored in memory only. The preview box's
             // BackColor is set directly because it is not a swatch.
-            Settings.Default.ThemeColorR = col.R;
-            Settings.Default.ThemeColorG = col.G;
-            Settings.Default.ThemeColorB = col.B;
+            Settings.Default.ThemeColorR = randomColor.R;
+            Settings.Default.ThemeColorG = randomColor.G;
+            Settings.Default.ThemeColorB = randomColor.B;
 
 
 
             var mainForm = Application.OpenForms.OfType<NamazVaktiApp.Views.PrayerTimesForm>().FirstOrDefault();
             if (mainForm != null)
             {
-                mainForm.MainColor = col;
+                mainForm.MainColor = randomColor;
                 mainForm.InvalidateUI();
             }
         };
@@ -830,7 +829,7 @@ public partial class SettingsForm : ModernForm
         grpTheme.Controls.Add(randomColorBtn);
 
         // Takes its colour from the settings when built. Swatch and random-colour clicks recolour it.
-        var previewColor = new Panel
+        var themeColorBox = new Panel
         {
             Location = new Point(10, 7),
             Size = new Size(20, 20),
@@ -841,13 +840,13 @@ public partial class SettingsForm : ModernForm
             ),
             Name = "themeColorBox"
         };
-        previewColor.Paint += (s, e) =>
+        themeColorBox.Paint += (s, e) =>
         {
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             using var pen = new Pen(Color.FromArgb(220, 220, 220), 1);
-            e.Graphics.DrawRectangle(pen, 0, 0, previewColor.Width - 1, previewColor.Height - 1);
+            e.Graphics.DrawRectangle(pen, 0, 0, themeColorBox.Width - 1, themeColorBox.Height - 1);
         };
-        previewPanel.Controls.Add(previewColor);
+        previewPanel.Controls.Add(themeColorBox);
 
         var rgbLabel = new Label
         {
@@ -868,8 +867,8 @@ public partial class SettingsForm : ModernForm
         var lblNote = new Label
         {
             Text = LocalizationExtensions.Localized("GeneralSettingsNote"),
-            Location = new Point(col2X, noteY),
-            Size = new Size(width2, 40),
+            Location = new Point(leftColX, noteY),
+            Size = new Size(rightColWidth, 40),
             ForeColor = Color.FromArgb(120, 120, 130),
             Font = new Font("Segoe UI", 8, FontStyle.Italic),
             Name = "lblGeneralNote"
@@ -879,8 +878,8 @@ public partial class SettingsForm : ModernForm
         var lblRamadanInfoGeneral = new Label
         {
             Text = "💡 " + LocalizationExtensions.Localized("RamadanThemeInfoShort"),
-            Location = new Point(x2, noteY),
-            Size = new Size(width2, 40),
+            Location = new Point(rightColX, noteY),
+            Size = new Size(rightColWidth, 40),
             ForeColor = Color.FromArgb(120, 120, 130),
             Font = new Font("Segoe UI", 8, FontStyle.Italic),
             Name = "lblRamadanInfoGeneral"
@@ -890,8 +889,8 @@ public partial class SettingsForm : ModernForm
         var lblLastSync = new Label
         {
             Text = $"🕐 {NamazVaktiApp.Helpers.TimeAgoHelper.GetRelativeText()}",
-            Location = new Point(col2X, noteY + 45),
-            Size = new Size((x2 + width2) - col2X, 25),
+            Location = new Point(leftColX, noteY + 45),
+            Size = new Size((rightColX + rightColWidth) - leftColX, 25),
             ForeColor = Color.FromArgb(120, 120, 130),
             Font = new Font("Segoe UI", 8.5f, FontStyle.Italic),
             TextAlign = ContentAlignment.MiddleCenter,
@@ -953,7 +952,7 @@ public partial class SettingsForm : ModernForm
             bool isChecked = swStartup.Checked;
 
             bool result = isChecked
-                ? StartupHelper.AddRemoveStartup()
+                ? StartupHelper.AddStartup()
                 : StartupHelper.RemoveStartup();
 
             // Başarısızsa eski duruma geri döndür

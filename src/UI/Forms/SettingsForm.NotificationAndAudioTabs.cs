@@ -715,7 +715,7 @@ namespace NamazVaktiApp.UI.Forms
             {
                 // Tag carries the reciter Id, and the Name gets it as a suffix. The light blue
                 // background marks the currently selected reciter.
-                var reciterBtn = new Panel {
+                var reciterPanel = new Panel {
                     Location = new Point(reciterX, reciterY),
                     Size = new Size(reciterW, 60),
                     BackColor = reciter.Id == selectedReciterId ? Color.FromArgb(230, 245, 255) : Color.White,
@@ -723,7 +723,7 @@ namespace NamazVaktiApp.UI.Forms
                     Tag = reciter.Id,
                     Name = "reciterPanel_" + reciter.Id
                 };
-                reciterBtn.Paint += ReciterPanel_Paint;
+                reciterPanel.Paint += ReciterPanel_Paint;
                 
                 var lblReciterName = new Label {
                     Text = reciter.GetLocalizedName(),
@@ -735,7 +735,7 @@ namespace NamazVaktiApp.UI.Forms
                     BackColor = Color.Transparent,
                     TextAlign = ContentAlignment.MiddleCenter
                 };
-                reciterBtn.Controls.Add(lblReciterName);
+                reciterPanel.Controls.Add(lblReciterName);
                 
                 var lblReciterNameAr = new Label {
                     Text = reciter.NameAR,
@@ -747,19 +747,19 @@ namespace NamazVaktiApp.UI.Forms
                     BackColor = Color.Transparent,
                     TextAlign = ContentAlignment.MiddleCenter
                 };
-                reciterBtn.Controls.Add(lblReciterNameAr);
+                reciterPanel.Controls.Add(lblReciterNameAr);
                 
                 // The two labels cover most of the 60 px panel, so the same handler is attached to
                 // the panel and to both labels. Otherwise clicks on the text would not select.
-                // reciterBtn is declared inside the loop, so each closure refers to its own panel.
-                EventHandler onReciterClick = (s, e) => ReciterButton_Click(reciterBtn, grpReciter);
-                reciterBtn.Click += onReciterClick;
+                // reciterPanel is declared inside the loop, so each closure refers to its own panel.
+                EventHandler onReciterClick = (s, e) => ReciterButton_Click(reciterPanel, grpReciter);
+                reciterPanel.Click += onReciterClick;
                 lblReciterName.Click += onReciterClick;
                 lblReciterNameAr.Click += onReciterClick;
-                reciterBtn.MouseEnter += (s, e) => ReciterButton_MouseEnter(reciterBtn);
-                reciterBtn.MouseLeave += (s, e) => ReciterButton_MouseLeave(reciterBtn);
+                reciterPanel.MouseEnter += (s, e) => ReciterButton_MouseEnter(reciterPanel);
+                reciterPanel.MouseLeave += (s, e) => ReciterButton_MouseLeave(reciterPanel);
                 
-                grpReciter.Controls.Add(reciterBtn);
+                grpReciter.Controls.Add(reciterPanel);
                 reciterX += reciterW + reciterGap;
             }
         }

@@ -115,10 +115,10 @@ namespace NamazVaktiApp.UI.Forms
             }
 
             // Üstteki açıklama etiketini güncelle
-            var backupLabel = tab.Controls.Find("lblShortcutsNote", true).FirstOrDefault() as Label;
-            if (backupLabel != null)
+            var noteLabel = tab.Controls.Find("lblShortcutsNote", true).FirstOrDefault() as Label;
+            if (noteLabel != null)
             {
-                backupLabel.Text = "ShortcutsNote".Localized();
+                noteLabel.Text = "ShortcutsNote".Localized();
             }
 
             // Scroll edilebilir Panel'i bul (AutoScroll = true)
@@ -131,19 +131,19 @@ namespace NamazVaktiApp.UI.Forms
             if (scrollPanel == null)
                 return;
 
-            // ScrollPanel içindeki 2 ana container'dan (button container ve explanation container)
-            var buttonContainer = scrollPanel.Controls.OfType<Panel>().FirstOrDefault();
-            if (buttonContainer == null)
+            // ScrollPanel içindeki container
+            var container = scrollPanel.Controls.OfType<Panel>().FirstOrDefault();
+            if (container == null)
                 return;
 
-            // Buton container içindeki (FlowLayoutPanel banner)
-            var flowLayout = buttonContainer.Controls.OfType<Panel>().FirstOrDefault();
-            if (flowLayout == null)
+            // Container içindeki satır paneli
+            var gridPanel = container.Controls.OfType<Panel>().FirstOrDefault();
+            if (gridPanel == null)
                 return;
 
-            // FlowLayoutPanel içindeki Label'ları bul ve göster/açıklama metinlerini güncelle
-            // Label'lar iconLabel_X ve desc_X_Y şeklinde Name property'sine sahip
-            foreach (var label in flowLayout.Controls.OfType<Label>())
+            // Satır panelindeki Label'ları bul ve göster/açıklama metinlerini güncelle
+            // Simge etiketlerinin adı iconLabel_X, tuş etiketlerininki keyLabel_X
+            foreach (var label in gridPanel.Controls.OfType<Label>())
             {
                 // Monospace fonttan düşenleri (shortcut tuş kombinasyonu) atla
                 if (label.Font.Name == "Consolas" || label.Name.StartsWith("keyLabel_"))

@@ -265,10 +265,10 @@ namespace NamazVaktiApp.UI.Forms
         }
 
         // Kart bul
-        private Panel FindPrayerCard(Panel scrollPanel, int cardIndex)
+        private Panel FindPrayerCard(Panel contentPanel, int cardIndex)
         {
             // Matches only a card whose Tag is the boxed int equal to cardIndex.
-            return scrollPanel.Controls.OfType<Panel>().FirstOrDefault(card => 
+            return contentPanel.Controls.OfType<Panel>().FirstOrDefault(card => 
                 card.Tag is int tagIndex && tagIndex == cardIndex);
         }
 

@@ -19,6 +19,7 @@ namespace NamazVaktiApp.UI.UIComponents
 
         private const int BannerHeight = 60;
         private const int FadeSteps = 10;
+        private const int TopMargin = 10;
         private const int SlideDistance = 30;
         private const int TimerInterval = 20;
 
@@ -40,8 +41,8 @@ namespace NamazVaktiApp.UI.UIComponents
 
             this.Width = Screen.PrimaryScreen.WorkingArea.Width;
             this.Height = BannerHeight;
-            // Rests FadeSteps (10) px below the working-area top and starts 30 px above that.
-            this.targetTop = Screen.PrimaryScreen.WorkingArea.Top + FadeSteps;
+            // Rests TopMargin (10) px below the working-area top and starts 30 px above that.
+            this.targetTop = Screen.PrimaryScreen.WorkingArea.Top + TopMargin;
             this.startTop = this.targetTop - SlideDistance;
             this.Location = new Point(Screen.PrimaryScreen.WorkingArea.Left, startTop);
 
