@@ -135,7 +135,7 @@ namespace NamazVaktiApp.Core.Services
             var today = DateTime.Today;
             // Example: Wednesday (3) gives (3 - 5 + 7) % 7 = 5 days back. On a Friday the offset
             // is 0, so today is the first Friday checked.
-            int daysSinceFriday = ((int)today.DayOfWeek - 5 + 7) % 7;
+            int daysSinceFriday = ((int)today.DayOfWeek - (int)DayOfWeek.Friday + 7) % 7;
             var lastFriday = today.AddDays(-daysSinceFriday);
             int excused = 0;
             for (int i = 0; i < fridays; i++)

@@ -495,7 +495,7 @@ namespace NamazVaktiApp.UI.Forms
                                 // enabled and gets the theme colour. Disabled shortcuts are shown
                                 // grey.
                                 bool enabled = swControl?.Checked ?? true;
-                                lbl.ForeColor = enabled ? theme : Color.FromArgb(180, 180, 185);
+                                lbl.ForeColor = enabled ? theme : DisabledShortcutColor;
                             }
                         }
                         else if (lbl.Name.StartsWith("iconLabel_"))

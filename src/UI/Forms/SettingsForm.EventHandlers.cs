@@ -236,8 +236,7 @@ namespace NamazVaktiApp.UI.Forms
             if (sender is RadioButton rb && rb.Checked)
             {
                 // A radio with no Tag falls back to "OpenDashboard".
-                var action = rb.Tag?.ToString() ?? "OpenDashboard";
-                Settings.Default.DoubleClickAction = action;
+                Settings.Default.DoubleClickAction = rb.Tag?.ToString() ?? "OpenDashboard";
             }
         }
 
@@ -286,7 +285,7 @@ namespace NamazVaktiApp.UI.Forms
                 // colour.
                 if (currentTheme.R == color.R && currentTheme.G == color.G && currentTheme.B == color.B)
                 {
-                    using var pen = new Pen(Color.FromArgb(40, 42, 48), 3f);
+                    using var pen = new Pen(Color.FromArgb(40, 42, 48), ColorHelper.SELECTED_SWATCH_RING_WIDTH);
                     e.Graphics.DrawPath(pen, path);
                 }
             };
@@ -343,8 +342,8 @@ namespace NamazVaktiApp.UI.Forms
                 shortcuts.First(sc => sc.ActionKey == shortcut.ActionKey).Enabled = swEnabled.Checked;
                 ShortcutManager.Save(shortcuts);
                 // Disabled shortcuts are shown in grey; enabled keys use the theme colour.
-                lblKey.ForeColor = swEnabled.Checked ? themeColor : System.Drawing.Color.FromArgb(180, 180, 185);
-                lblDesc.ForeColor = swEnabled.Checked ? System.Drawing.Color.FromArgb(70, 75, 85) : System.Drawing.Color.FromArgb(180, 180, 185);
+                lblKey.ForeColor = swEnabled.Checked ? themeColor : DisabledShortcutColor;
+                lblDesc.ForeColor = swEnabled.Checked ? System.Drawing.Color.FromArgb(70, 75, 85) : DisabledShortcutColor;
             };
         }
 

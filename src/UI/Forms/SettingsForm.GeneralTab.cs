@@ -139,8 +139,8 @@ public partial class SettingsForm : ModernForm
 
         tabControl = new ModernTabControl
         {
-            Location = new Point(0, 42),
-            Size = new Size(ClientSize.Width, ClientSize.Height - 42 - 60),
+            Location = new Point(0, TitleBarHeight),
+            Size = new Size(ClientSize.Width, ClientSize.Height - TitleBarHeight - 60),
             Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom,
             BackColor = Color.White,
             Font = new Font("Segoe UI", 8.5f),
@@ -192,7 +192,7 @@ public partial class SettingsForm : ModernForm
         Resize += (s, e) =>
         {
             tabControl.Width = ClientSize.Width;
-            tabControl.Height = ClientSize.Height - 42 - 60;
+            tabControl.Height = ClientSize.Height - TitleBarHeight - 60;
         };
     }
 
@@ -418,9 +418,7 @@ public partial class SettingsForm : ModernForm
         grpSystem.Controls.Add(lblAlwaysOnTop);
 
         // The second row starts at 28 + 120 = 148, leaving 10 px under the 110 px groups.
-        row1Y += 120;
-
-        int row2Y = row1Y;
+        int row2Y = row1Y + 120;
         var grpDoubleClick = new GroupBox
         {
             Name = "grpDoubleClick",

@@ -651,7 +651,7 @@ namespace NamazVaktiApp.UI.Forms
                 try {
                     AudioManager.PlayTestSound();
                 } catch (Exception ex) {
-                    MessageBox.Show($"snd.soundPlayFailed".Localized(ex.Message), "ui.error".LocalizedUpper(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("snd.soundPlayFailed".Localized(ex.Message), "ui.error".LocalizedUpper(), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             };
             soundDetailsPanel.Controls.Add(btnTestSound);

@@ -60,8 +60,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             Settings.Default.Warning3Minutes = (int)numWarning3.Value;
 
             // Save opacity (convert from 30-100 to 0.0-1.0)
-            var opacityValue = opacitySlider.Value / 100.0;
-            Settings.Default.Opacity = opacityValue;
+            Settings.Default.Opacity = opacitySlider.Value / 100.0;
 
             // Save location - check if changed
             bool locationChanged = false;
@@ -194,8 +193,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             var startupToggle = FindToggleSwitch("swStartup");
             if (startupToggle != null)
             {
-                var isStartupEnabled = IsStartupEnabled();
-                startupToggle.SetCheckedSilent(isStartupEnabled);
+                startupToggle.SetCheckedSilent(IsStartupEnabled());
             }
 
             // Check for blocked status (user or policy disabled) in background async
@@ -505,8 +503,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             Settings.Default.Warning3Minutes = (int)numWarning3.Value;
 
             // Save opacity (convert from 30-100 to 0.0-1.0)
-            var opacityValue = opacitySlider.Value / 100.0;
-            Settings.Default.Opacity = opacityValue;
+            Settings.Default.Opacity = opacitySlider.Value / 100.0;
 
             // Save location - check if changed
             bool locationChanged = false;
@@ -616,9 +613,8 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
                         break; // Success, exit retry loop
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    _ = ex; // Suppress unused warning
                     if (attempt < maxRetries)
                     {
                         await Task.Delay(2000 * attempt); // Increasing backoff: 2s, 4s

@@ -170,7 +170,7 @@ namespace NamazVaktiApp.UI.Forms
             if (e.KeyCode is Keys.ControlKey or Keys.ShiftKey or Keys.Menu or Keys.LWin or Keys.RWin) return null;
             if (!e.Control && !e.Alt && !e.Shift) return null;
 
-            string key = e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9 ? ((int)(e.KeyCode - Keys.D0)).ToString() : e.KeyCode.ToString();
+            string key = e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9 ? (e.KeyCode - Keys.D0).ToString() : e.KeyCode.ToString();
             return (e.Control ? "Ctrl+" : "") + (e.Alt ? "Alt+" : "") + (e.Shift ? "Shift+" : "") + key;
         }
     }

@@ -166,7 +166,7 @@ namespace NamazVaktiApp.UI.Forms
 
         private void UpdateAppearanceTabTexts()
         {
-            var tab = (Control)tabControl.TabPages[1];
+            var tab = tabControl.TabPages[1];
 
             // Display grubu
             var grpDisplay = tab.Controls.Find("grpDisplay", true).FirstOrDefault() as GroupBox;
@@ -240,7 +240,7 @@ namespace NamazVaktiApp.UI.Forms
 
         private void UpdateAudioTabTexts()
         {
-            var tab = (Control)tabControl.TabPages[3];
+            var tab = tabControl.TabPages[3];
 
             // Otomatik Mute grubu
             var grpAutoMute = tab.Controls.Find("grpAutoMute", true).FirstOrDefault() as GroupBox;

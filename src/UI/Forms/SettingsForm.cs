@@ -170,7 +170,7 @@ namespace NamazVaktiApp.UI.Forms
                 }
                 await UpdateActivePrayerCardCoreAsync();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -329,10 +329,7 @@ namespace NamazVaktiApp.UI.Forms
                     using (SolidBrush brush = new SolidBrush(themeColor))
                     {
                         e.Graphics.FillPath(brush, path);
-                        StringFormat sf = new StringFormat();
-                        sf.Alignment = StringAlignment.Center;
-                        sf.LineAlignment = StringAlignment.Center;
-                        using (StringFormat drawFormat = sf)
+                        using (StringFormat drawFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                         {
                             using (SolidBrush textBrush = new SolidBrush(Color.White))
                             {
@@ -470,7 +467,7 @@ namespace NamazVaktiApp.UI.Forms
                     lblTimer.ForeColor = Color.FromArgb(34, 139, 34); // Açık yeşil
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -648,7 +645,6 @@ namespace NamazVaktiApp.UI.Forms
             _loading = true;
             try
             {
-                _ = tabControl.TabPages[0];
 
                 // 2. Dil Seçim RadioButtonlarını Manuel Güncelle
                 var radioTr = FindRadioButton("radioTurkish");
