@@ -10,7 +10,7 @@ namespace NamazVaktiApp.Core.Models
         /// The registry puts a full folder URL ending in "/" here, so a file name can be appended
         /// directly.
         /// </summary>
-        public string BaseUrl { get; set; } = "";  // Edition ID (API için)
+        public string BaseUrl { get; set; } = "";
         public string Description { get; set; } = ""; // Açıklama
         
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using NamazVaktiApp.Core.Services;
 
 namespace NamazVaktiApp.Core.Services
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
-using NamazVaktiApp.Core.Services;
 
 namespace NamazVaktiApp.Core.Services
 {

@@ -9,7 +9,6 @@ using NamazVaktiApp.Helpers;
 namespace NamazVaktiApp.Core.Services
 {
     /// <summary>
-    /// 🔥 AKILLI CACHE MANAGER - ZORUNLU
     /// İlk açılışta İLÇE VAKİTLERİ çekilir ve kaydedilir
     /// Tüm hesaplamalar (kalan süre, sayaçlar) bu cache'ten yapılır
     /// </summary>

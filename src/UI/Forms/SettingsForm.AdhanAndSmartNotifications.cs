@@ -424,7 +424,7 @@ namespace NamazVaktiApp.UI.Forms
             Set("lblSmartNotifNote", "💡 " + "SmartNotifNote".Localized());
         }
 
-        #region Bulletproof Theme Auto-Sync
+        #region Theme refresh
 
         private void RefreshThemeSensitiveControls()
         {

@@ -14,12 +14,11 @@ namespace NamazVaktiApp.UI.Forms
     {
         private void CreateNotificationsTab(TabPage tab)
         {
-            // Tek satıra yazmıyoruz; okuması kolay olsun diye parçalayalım
             int leftX  = 28;
             // The right column starts at 28 + 360 = 388. The left box ends at 28 + 345 = 373,
             // which leaves a 15 px gap.
             int rightX = leftX + 360;
-            int boxW   = 345;         // Kutuların biraz daha dar olmasını sağladık
+            int boxW   = 345;
             
             // Height 184 puts Bottom at 200. The banner group below is placed from that value.
             var grpPrayerWarnings = new GroupBox {
@@ -360,16 +359,16 @@ namespace NamazVaktiApp.UI.Forms
         {
             // Spacing constants (Soft UI standard)
             const int pad = 28;
-            const int colSpacing = 20; // Reduced margin between columns to give width back
+            const int colSpacing = 20;
             
             // Calculate tab width to perfectly center the content
             // Tab control is roughly ~778px wide in scaled view, so we anchor content near x=28
             int leftX = pad;
-            int leftW = 400; // Slightly wider blocks
+            int leftW = 400;
             // The right box ends at 448 + 340 = 788. The reciter group spans 28–788, which makes
             // it 760 px wide.
             int rightX = leftX + leftW + colSpacing; // 28 + 400 + 20 = 448
-            int rightW = 340; // Shrank right box to make it more balanced with padding
+            int rightW = 340;
             
             /* ---------- Otomatik Sessize Alma Ayarları ---------- */
             var grpAutoMute = new GroupBox {
@@ -401,7 +400,7 @@ namespace NamazVaktiApp.UI.Forms
                 Location = new Point(15, y),
                 Width = leftW - 30,
                 Height = 135,
-                BackColor = Color.FromArgb(248, 249, 251), // Slightly softer
+                BackColor = Color.FromArgb(248, 249, 251),
                 BorderStyle = BorderStyle.None
             };
             // Custom soft rounded rect drawing
@@ -627,7 +626,7 @@ namespace NamazVaktiApp.UI.Forms
             // Applied once while the tab is built.
             UpdateSoundToggleColor();
 
-            // En sola denk gelebilmesini sağlamak için btnTestSound'a Anchor koymuyoruz, yerini elle synchronize edeceğiz
+            // btnTestSound'a Anchor koymuyoruz; yerini elle ortalıyoruz
             btnTestSound.SizeChanged += (s, e) => {
                 // Keeps the button horizontally centered in the panel whenever its size changes,
                 // and leaves Top unchanged. At width 140 this gives x = (310−140)/2 = 85.

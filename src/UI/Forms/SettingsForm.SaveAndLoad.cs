@@ -91,7 +91,6 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
             // Save settings with error handling
             try
             {
-                // Save settings with error handling
                 Settings.Default.Save();
             }
             catch (Exception saveEx)
@@ -745,7 +744,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
     /// </summary>
     private int AddExtraDisplayToggles(GroupBox grp, int displayY, int gap)
     {
-        // 1. Tablo Görünüm Modu
+        // Tablo Görünüm Modu
         swCompactTable = CreateDisplayToggle(grp, "swCompactTable", "lblCompactTable",
             "TrayCompactTable".Localized(), displayY, Settings.Default.CompactPrayerTable);
         // Unlike most settings, this toggle saves at once instead of waiting for Save or Apply.
@@ -759,7 +758,7 @@ public partial class SettingsForm : NamazVakti.UI.Components.ModernForm
         };
         displayY += gap;
 
-        // 2. Tray İkon - Kalan Süre
+        // Tray İkon - Kalan Süre
         swShowTrayRemaining = CreateDisplayToggle(grp, "swShowTrayRemaining", "lblShowTrayRemaining",
             "TrayShowRemainingIcon".Localized(), displayY, Settings.Default.ShowTrayRemaining);
         // Same rule as the compact-table toggle: it saves immediately, except while values are

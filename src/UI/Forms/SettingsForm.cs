@@ -64,7 +64,6 @@ namespace NamazVaktiApp.UI.Forms
         private Timer weatherTimer;
         private WeatherService _weatherService;
 
-        // New v1.6.5 Controls
         private DataGridView dgvAdhan;
         private ToggleSwitch swNotificationSound;
         private SoftOpacitySlider volumeSlider;
@@ -646,7 +645,7 @@ namespace NamazVaktiApp.UI.Forms
             try
             {
 
-                // 2. Dil Seçim RadioButtonlarını Manuel Güncelle
+                // Dil Seçim RadioButtonlarını Manuel Güncelle
                 var radioTr = FindRadioButton("radioTurkish");
                 var radioEn = FindRadioButton("radioEnglish");
                 string currentLang = LocalizationManager.CurrentLanguage;
@@ -654,7 +653,7 @@ namespace NamazVaktiApp.UI.Forms
                 if (radioTr != null) radioTr.Checked = (currentLang == "tr");
                 if (radioEn != null) radioEn.Checked = (currentLang == "en");
 
-                // 3. Çift Tıklama Aksiyonlarını Manuel Güncelle (RadioButton grubu olduğu için isimlerine göre)
+                // Çift Tıklama Aksiyonlarını Manuel Güncelle (RadioButton grubu olduğu için isimlerine göre)
                 var radioDashboard = FindRadioButton("radioDashboard");
                 var radioCalendar = FindRadioButton("radioCalendar");
                 var radioSettings = FindRadioButton("radioSettings");
@@ -678,10 +677,10 @@ namespace NamazVaktiApp.UI.Forms
                     case "DoNothing": if (radioNothing != null) radioNothing.Checked = true; break;
                 }
 
-                // 4. Konum ComboBox'larını Yeniden Doldur
+                // Konum ComboBox'larını Yeniden Doldur
                 RefreshLocationComboBoxes();
 
-                // 5. Tüm UI metinlerini güncelle
+                // Tüm UI metinlerini güncelle
                 UpdateAllTexts();
             }
             finally
